@@ -1,0 +1,45 @@
+using Assets.BoxHelper;
+using Assets.RenlaroStudios.Scripts.Helpers;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Shows the best box stored under its own PlayerPrefs tag.
+/// </summary>
+public class GetBestBox : MonoBehaviour
+{
+  public GameHelper.PlayerPrefTags PlayerPrefTags;
+
+  public BoxType CurrentBoxType
+  {
+    get
+    {
+      var result = GameHelper.GetInt(PlayerPrefTags, (int)BoxType.SlashWhiteSpace);
+      return (BoxType)result;
+    }
+    set
+    {
+      // Only raises the value. A lower type is ignored, so the stored best never goes down.
+      if (CurrentBoxType < value)
+      {
+        GameHelper.Set(PlayerPrefTags, (int)value);
+        SetImage(CurrentBoxType);
+      }
+    }
+  }
+
+  public void UpdateBoxes()
+  {
+    SetImage(CurrentBoxType);
+  }
+
+  private void SetImage(BoxType aBoxType)
+  {
+    this.GetComponent<Image>().sprite = (Sprite)Resources.Load(aBoxType.ToDescription(), typeof(Sprite));
+    this.transform.DOPunchScale(new Vector3(1.1f, 1.1f, 1.1f), 0.2f, 2, 0.5f);
+
+    // Drawn last so it sits above its siblings.
+    this.transform.SetAsLastSibling();
+  }
+}

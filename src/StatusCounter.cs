@@ -1,0 +1,52 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class StatusCounter : MonoBehaviour
+{
+    public GameHelper.PlayerPrefTags CurrenPlayerPrefTags;
+    float LeftTime
+    {
+        get
+        {
+            return GameHelper.GetFloat(CurrenPlayerPrefTags, 60f);
+        }
+    }
+    private void Update()
+    {
+        // While the cooldown runs, flag is false, so ad readiness cannot re-enable the button
+        // early.
+        if(AdManager.Instance!=null && flag)
+        {
+            switch (CurrenPlayerPrefTags)
+            {
+                case GameHelper.PlayerPrefTags.NewBoxWaitTime:
+                    GetComponent<Button>().interactable = AdManager.Instance.isReadyRwVideoAnotherBox;
+                    break;
+                case GameHelper.PlayerPrefTags.BombBoxWaitTime:
+                    GetComponent<Button>().interactable = AdManager.Instance.isReadyRwVideoBombBox;
+                    break;
+            }
+        }
+    }
+    bool flag = true;
+    public void ChangeStatus()
+    {
+        // Presses during the cooldown start no second coroutine.
+        if (flag)
+        {
+            StartCoroutine(Change());
+        }
+    }
+    IEnumerator Change()
+    {
+        flag = false;
+        gameObject.GetComponent<Button>().interactable = false;
+        yield return new WaitForSeconds(LeftTime);
+        flag = true;
+        // The next Update can set this back to whether the ad is ready.
+        gameObject.GetComponent<Button>().interactable = true;    
+        
+    }
+}
