@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets;
-using Assets.IxroTec.Scripts.Helpers;
+using Assets.RenlaroStudios.Scripts.Helpers;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,7 @@ using System;
 using Assets;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.IxroTec.Scripts.Helpers;
+using Assets.RenlaroStudios.Scripts.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
 using static Assets.BoxHelper;

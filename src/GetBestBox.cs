@@ -1,4 +1,4 @@
-using Assets.BoxHelper;
+using static Assets.BoxHelper;
 using Assets.RenlaroStudios.Scripts.Helpers;
 using DG.Tweening;
 using UnityEngine;

@@ -1,3 +1,4 @@
+using Assets.RenlaroStudios.Scripts.Helpers;
 using System;
 using System.Collections;
 using UnityEngine;
