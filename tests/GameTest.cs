@@ -23,7 +23,7 @@ using static Assets.BoxHelper;
 /// </summary>
 public abstract class GameTest : IDisposable
 {
-    static readonly string Prefs = Path.Combine(Path.GetTempPath(), $"playerprefs-{Environment.ProcessId}.json");
+    protected static readonly string Prefs = Path.Combine(Path.GetTempPath(), $"playerprefs-{Environment.ProcessId}.json");
     static readonly TextWriter Standard = Console.Out;
     readonly StringBuilder output = new StringBuilder();
     TcpListener server;
