@@ -307,7 +307,7 @@ namespace GoogleMobileAds.Api
 
     public class BannerView : Ad
     {
-        public BannerView(string adUnitId, AdSize adSize, AdPosition position) : base($"banner at {position}", adUnitId) { }
+        public BannerView(string adUnitId, AdSize adSize, AdPosition position) : base("banner", adUnitId) { }
 
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdLeavingApplication;

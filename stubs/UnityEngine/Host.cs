@@ -70,7 +70,7 @@ namespace UnityEngine
             foreach (var b in behaviours.Where(b => Runs(b) && b.started)) Call(b, "Update");
             foreach (var r in routines.ToList())
             {
-                if (r.owner.marked || r.owner.go.marked || r.owner.destroyed) routines.Remove(r);
+                if (r.owner.marked || r.owner.go.marked) routines.Remove(r);
                 else if (r.frame < frame && r.Ready && !Step(r)) routines.Remove(r);
             }
             EndOfFrame();

@@ -208,7 +208,11 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object => Load(path) as T;
 
-        public static Object Load(string path, Type systemTypeInstance) => systemTypeInstance.IsInstanceOfType(Load(path)) ? Load(path) : null;
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            var asset = Load(path);
+            return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
+        }
 
         public static Object Load(string path)
         {
