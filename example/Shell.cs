@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -14,6 +15,8 @@ namespace Example
     /// </summary>
     public static class Shell
     {
+        static readonly string[] ButtonCommands = { "play", "rate", "highscore", "login", "leaderboard", "logout", "sound", "bomb", "newbox", "pause", "next", "resume", "restart", "home" };
+
         public const string Help = "commands: play rate highscore login leaderboard logout | drop ROW COL, bomb, newbox, pause, sound | next resume restart home | wait SECONDS | quit";
 
         /// <summary>Loads the Start scene and runs frames until the settings are in (a few seconds at most).</summary>
@@ -44,10 +47,10 @@ namespace Example
                 return null;
             }
             if (words[0] == "drop") answer = Drop(words);
-            else if (Scenes.Buttons.TryGetValue(words[0], out var presses))
+            else if (ButtonCommands.Contains(words[0]))
             {
                 var open = Scenes.Screens.FirstOrDefault(s => s.activeInHierarchy);
-                var press = presses.FirstOrDefault(p => p.Button.activeInHierarchy && p.Screen == open
+                var press = Scenes.Buttons.GetValueOrDefault(words[0])?.FirstOrDefault(p => p.Button.activeInHierarchy && p.Screen == open
                     && (p.Button.GetComponent<Button>() is not Button b || b.interactable));
                 press?.Click();
                 answer = press == null ? $"{words[0]}: not available now" : null;
