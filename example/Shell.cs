@@ -74,7 +74,8 @@ namespace Example
             return Host.Drag(from, cell - raise) ? null : "drop: the box can't be dragged now";
         }
 
-        static string Picture(Component c) => c && c.GetComponent<Image>()?.sprite is Sprite s ? s.name : ".";
+        /// <summary>The sprite name on an object's Image, "." when there is none.</summary>
+        public static string Picture(Component c) => c && c.GetComponent<Image>()?.sprite is Sprite s ? s.name : ".";
 
         public static string Screen()
         {

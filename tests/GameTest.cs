@@ -77,7 +77,7 @@ public abstract class GameTest : IDisposable
 
     protected static Box Pending => Game.BoxFactory.GetComponentInChildren<Box>();
 
-    protected static string Picture(Component c) => c && c.GetComponent<Image>().sprite is Sprite s ? s.name : ".";
+    protected static string Picture(Component c) => Shell.Picture(c);
 
     protected static void WaitFor(Func<bool> condition)
     {
