@@ -301,15 +301,7 @@ namespace UnityEngine
             foreach (var child in t.children) Raycast(child, point, hits);
         }
 
-        static T Handler<T>(GameObject hit) where T : class
-        {
-            for (var t = hit?.transform; !(t is null); t = t.parent)
-            {
-                var handler = t.go.GetComponent<T>();
-                if (handler != null) return handler;
-            }
-            return null;
-        }
+        static T Handler<T>(GameObject hit) where T : class => hit?.transform.GetComponentInParent<T>();
 
         /// <summary>
         /// A pointer drag from one point to another, as the engine's input module delivers it: begin
