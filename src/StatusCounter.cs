@@ -31,6 +31,14 @@ public class StatusCounter : MonoBehaviour
         }
     }
     bool flag = true;
+    private void OnEnable()
+    {
+        // A cooldown stopped by deactivating the button starts again when it is shown.
+        if (!flag)
+        {
+            StartCoroutine(Change());
+        }
+    }
     public void ChangeStatus()
     {
         // Presses during the cooldown start no second coroutine.

@@ -146,6 +146,11 @@ public class JobTests : GameTest
         Assert.Equal(2, Game.BoxFactory.BoxHistory.Count);
         Assert.Contains("[sound] Rising Combo Hit Bonus_v2", Output);
         Assert.False(Example.Scenes.NewBoxButton.GetComponent<Button>().interactable);
+        Example.Scenes.NewBoxButton.SetActive(false);
+        Do("wait 1");
+        Example.Scenes.NewBoxButton.SetActive(true);
+        Do("wait 61");
+        Assert.True(Example.Scenes.NewBoxButton.GetComponent<Button>().interactable);
     }
 
     [Fact]

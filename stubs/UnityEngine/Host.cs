@@ -100,6 +100,8 @@ namespace UnityEngine
 
         internal static void Deactivate(GameObject g)
         {
+            // As in the engine, an object's coroutines stop when it is deactivated.
+            routines.RemoveAll(r => r.owner.go == g);
             foreach (var c in g.components) c.enabledCalled = false;
             foreach (var child in g.transform.children) Deactivate(child.go);
         }
