@@ -103,16 +103,19 @@ public class AdManager : MonoBehaviour {
         AdSource.ShowVideo ();
         // Any video also restarts the wait, so an interstitial never comes straight after a video.
         CanShowInterstitial = false;
+        TempInterstitialAdWaitTime = InterstitialAdWaitTime;
     }
 
     public void ShowRewardedVideoAdForNewBox () {
         AdSource.ShowRwVideoForNewBox ();
         CanShowInterstitial = false;
+        TempInterstitialAdWaitTime = InterstitialAdWaitTime;
 
     }
     public void ShowRewardedVideoAdForBombBox () {
         AdSource.ShowRwVideoForBombBox ();
         CanShowInterstitial = false;
+        TempInterstitialAdWaitTime = InterstitialAdWaitTime;
     }
     #region Enums
 
