@@ -76,6 +76,8 @@ public class Box : MonoBehaviour {
 
         // combo count
         var mergeCount = mergedBoxes.Count;
+        // A pass after an earlier merge ends a chain; it is not a move without a match.
+        var chained = ImproveCount > 0;
         // ImproveCount counts consecutive merging passes and picks the merge sound; any pass
         // without a match resets it to 0.
         ImproveCount = mergeCount == 0 ? 0 : ImproveCount + 1;
@@ -100,7 +102,7 @@ public class Box : MonoBehaviour {
 
         if (mergeCount == 0 && !GameManager.Instance.CheckGameEnd())
         {
-            GameManager.Instance.NoMatchActionCounter++;
+            if (!chained) GameManager.Instance.NoMatchActionCounter++;
             CurrentBoxState = BoxState.Ready;
         }
     }
