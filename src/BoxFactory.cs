@@ -308,7 +308,7 @@ public class BoxFactory : MonoBehaviour {
         }
         catch (Exception e)
         {
-            Debug.Log("error");
+            Debug.LogError(e);
         }
     }
 
@@ -328,7 +328,7 @@ public class BoxFactory : MonoBehaviour {
         }
         catch (Exception e)
         {
-            Debug.Log("error");
+            Debug.LogError(e);
         }
     }
 }
