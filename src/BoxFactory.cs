@@ -58,8 +58,8 @@ public class BoxFactory : MonoBehaviour {
         if (boxType == BoxType.Empty) {
             // The first spawns are fixed: Box2 while history has up to 2 entries, then Box4 at 3
             // and 4; after that the choice is weighted.
-            var nullable = SelectFirstBox();
-            if (nullable != null) boxType = nullable.Value;
+            var firstBoxType = SelectFirstBox();
+            if (firstBoxType != null) boxType = firstBoxType.Value;
         }
 
         // The slot holds one box only, so any previous child is removed.
@@ -118,7 +118,7 @@ public class BoxFactory : MonoBehaviour {
             possibleTypes = new List<int>();
 
             // Each type except Empty and the last spawned one goes into the pool as many times as
-            // Loop returns (0 or 1).
+            // GetSpawnWeight returns (0 or 1).
             if (BoxHistory.Count > 0) {
                 foreach (var item in Enum.GetValues(typeof(BoxType))) {
 
@@ -128,7 +128,7 @@ public class BoxFactory : MonoBehaviour {
                         continue;
 
                     if (BoxHistory.Count > 0 && BoxHistory[BoxHistory.Count-1] != currentType) {
-                        var counter = Loop(currentType);
+                        var counter = GetSpawnWeight(currentType);
                         for (int i = 0; i < counter; i++) {
                             possibleTypes.Add((int) item);
                         }
@@ -136,10 +136,9 @@ public class BoxFactory : MonoBehaviour {
                 }
             }
             else {
-                // With an empty history or an empty pool, the choice is between enum values 1 and
-                // 2.
-                possibleTypes.Add(1);
-                possibleTypes.Add(2);
+                // With an empty history or an empty pool, the choice is between Box2 and Box4.
+                possibleTypes.Add((int) BoxType.Box2);
+                possibleTypes.Add((int) BoxType.Box4);
             }
 
             if (possibleTypes.Count > 0) {
@@ -149,8 +148,8 @@ public class BoxFactory : MonoBehaviour {
                 }
             }
             else {
-                possibleTypes.Add(1);
-                possibleTypes.Add(2);
+                possibleTypes.Add((int) BoxType.Box2);
+                possibleTypes.Add((int) BoxType.Box4);
                 newBoxType = (BoxType) possibleTypes[UnityEngine.Random.Range(0, possibleTypes.Count)];
             }
             return newBoxType;
@@ -162,18 +161,13 @@ public class BoxFactory : MonoBehaviour {
     public List<int> possibleTypes; //For BoxType;
 
     /// <summary>
-    /// looppart
+    /// How many times aBoxType goes into the spawn pool, 0 or 1.
     /// </summary>
-    /// <param name="aBoxType">BoxHolders whit in (1,2,3,4,5...)</param>
-    public int Loop(BoxType aBoxType) {
-        var noMatchActionCount = NoMatchActionCount;
-        var newBoxType = (int) aBoxType;
-        int boxesCountInBoard = FilledBoxHolderCount;
+    /// <param name="aBoxType">a box type with its value n standing for the tile 2^n</param>
+    public int GetSpawnWeight(BoxType aBoxType) {
+        var typeValue = (int) aBoxType;
         var emptyBoxHolderCount = EmptyBoxHolderCount;
         var boxesCountInBoxHolder = GetBoxesCountInBoard(aBoxType); //boarda sende 512,512 var ise 2 değerini alır.
-        var boxesCountInAllBoxes = GetBoxesCountInAllBoxes(aBoxType);
-        // With 2^n, enum value n stands for the tile number, e.g. 5 gives 32.
-        var boxCount = Mathf.Pow(2, newBoxType); // 2^newBoxType
         var gameBestBox =
             GameHelper.GetInt(GameHelper.PlayerPrefTags.GameBestBox, 0);
         int boxDifference = 6; //size göre box gelme değeri spawnbox, ne kadar düşük olursa aynı box s sayısını alırsak içebiliriz
@@ -196,17 +190,17 @@ public class BoxFactory : MonoBehaviour {
         }
 
         //matche 3 defa olmayınca, (yani 3-4 kere hareket edilmiş). boxda boxholderlar(boş yerler 4'e kadar). UnityEngine.Random.Range(0,10) 5 den büyük yani %40 şans. box only bardada varsa 
-        if (noMatchActionCount >= 3 && emptyBoxHolderCount <= 4 && UnityEngine.Random.Range(0, 10) > 5 && GetLuckyBox(aBoxType)) {
+        if (NoMatchActionCount >= 3 && emptyBoxHolderCount <= 4 && UnityEngine.Random.Range(0, 10) > 5 && GetLuckyBox(aBoxType)) {
             return 1;
         }
 
         //burda bize şunu sallıyor bulduğumuz box daha büyük olamıyor
-        if (theLowestBox <= newBoxType && newBoxType < theHighestBox - boxDifferenceVariable) {
+        if (theLowestBox <= typeValue && typeValue < theHighestBox - boxDifferenceVariable) {
             return 1;
         }
         
-        //eğer boxda box holderlardan varsa, newboxType a kadar geçmiş ise
-        if (boxesCountInBoxHolder > 0 && newBoxType < theLowestBox) {
+        //eğer boxda box holderlardan varsa, typeValue a kadar geçmiş ise
+        if (boxesCountInBoxHolder > 0 && typeValue < theLowestBox) {
             return 1;
         }
 
@@ -217,16 +211,14 @@ public class BoxFactory : MonoBehaviour {
     /// Is there any visible box in the view
     /// </summary>
     private int GetBoxesCountInBoard(BoxType aBoxType) {
-        var boxesCount = BoxesOnBoard.Count(t => t != null && t.CurrentBoxType == aBoxType);
-        return boxesCount;
+        return BoxesOnBoard.Count(t => t != null && t.CurrentBoxType == aBoxType);
     }
 
     /// <summary>
     /// How many boxes the player has opened in total till now (for example  5 = 232 = 6)
     /// </summary>
     private int GetBoxesCountInAllBoxes(BoxType aBoxType) {
-        int q = BoxHistory.Count(t => t == aBoxType);
-        return q;
+        return BoxHistory.Count(t => t == aBoxType);
     }
 
     /// <summary>
@@ -239,13 +231,13 @@ public class BoxFactory : MonoBehaviour {
         for (int i = 0; i < boxes.GetLength(0); i++) {
             for (int j = 0; j < boxes.GetLength(1); j++) {
                 if (boxes[i, j] == null) {
-                    var templeft = j - 1;
+                    var tempLeft = j - 1;
                     var tempRight = j + 1;
                     var tempUp = i - 1;
                     var tempDown = i + 1;
 
-                    if (templeft >= 0 && boxes[i, templeft] != null && boxes[i, templeft].CurrentBoxType != GetHighestBoxType()) {
-                        boxTypes.Add(boxes[i, templeft].CurrentBoxType.ToString());
+                    if (tempLeft >= 0 && boxes[i, tempLeft] != null && boxes[i, tempLeft].CurrentBoxType != GetHighestBoxType()) {
+                        boxTypes.Add(boxes[i, tempLeft].CurrentBoxType.ToString());
                     }
 
                     if (tempRight < boxes.GetLength(1) && boxes[i, tempRight] != null && boxes[i, tempRight].CurrentBoxType != GetHighestBoxType()) {
@@ -263,8 +255,7 @@ public class BoxFactory : MonoBehaviour {
             }
         }
 
-        var con = boxTypes.Contains(aBoxType.ToString());
-        return con;
+        return boxTypes.Contains(aBoxType.ToString());
     }
 
     /// <summary>

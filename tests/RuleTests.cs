@@ -9,38 +9,38 @@ using static Assets.BoxHelper;
 /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
 public class RuleTests : GameTest
 {
-    static int Loop(BoxType type) => Game.BoxFactory.Loop(type);
+    static int SpawnWeight(BoxType type) => Game.BoxFactory.GetSpawnWeight(type);
 
     static void SetBest(BoxType type) => GameHelper.Set(GameHelper.PlayerPrefTags.GameBestBox, (int)type);
 
     [Fact]
-    public void Loop_TakesTheWindowBelowTheBestBoxAndLowerTypesOnlyFromTheBoard()
+    public void SpawnWeight_TakesTheWindowBelowTheBestBoxAndLowerTypesOnlyFromTheBoard()
     {
         Play();
         Place(0, 0, BoxType.Box2);
         SetBest(BoxType.Box1024);
         // Best 10 on a wide board: from 10 - 6 up to below 10 - 3.
-        Assert.Equal(new[] { BoxType.Box2, BoxType.Box16, BoxType.Box32, BoxType.Box64 }, Enum.GetValues<BoxType>().Where(t => Loop(t) == 1));
+        Assert.Equal(new[] { BoxType.Box2, BoxType.Box16, BoxType.Box32, BoxType.Box64 }, Enum.GetValues<BoxType>().Where(t => SpawnWeight(t) == 1));
     }
 
     [Fact]
-    public void Loop_NarrowsWithTheBoardAndGivesALuckyBoxAfterMovesWithNoMatch()
+    public void SpawnWeight_NarrowsWithTheBoardAndGivesALuckyBoxAfterMovesWithNoMatch()
     {
         Play();
         // 13 boxes and no match: an 8, then twos and fours in a checkerboard.
         for (var i = 0; i < 13; i++) Place(i / 4, i % 4, i == 0 ? BoxType.Box8 : (i / 4 + i % 4) % 2 == 0 ? BoxType.Box2 : BoxType.Box4);
         Assert.True(Game.NoMatchActionCounter >= 3);
         SetBest(BoxType.Box1024);
-        Assert.Equal(1, Loop(BoxType.Box128));
+        Assert.Equal(1, SpawnWeight(BoxType.Box128));
         SetBest(BoxType.Box4);
-        Assert.Equal(1, Loop(BoxType.Box2));
-        var lucky = Enumerable.Range(0, 40).Select(_ => Loop(BoxType.Box4)).ToList();
+        Assert.Equal(1, SpawnWeight(BoxType.Box2));
+        var lucky = Enumerable.Range(0, 40).Select(_ => SpawnWeight(BoxType.Box4)).ToList();
         Assert.Contains(1, lucky);
         Assert.Contains(0, lucky);
         // The highest type on the board is never the lucky one, and no lucky box comes before 3 moves.
-        Assert.All(Enumerable.Range(0, 40), _ => Assert.Equal(0, Loop(BoxType.Box8)));
+        Assert.All(Enumerable.Range(0, 40), _ => Assert.Equal(0, SpawnWeight(BoxType.Box8)));
         Game.NoMatchActionCounter = 2;
-        Assert.All(Enumerable.Range(0, 40), _ => Assert.Equal(0, Loop(BoxType.Box4)));
+        Assert.All(Enumerable.Range(0, 40), _ => Assert.Equal(0, SpawnWeight(BoxType.Box4)));
     }
 
     [Fact]

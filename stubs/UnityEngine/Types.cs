@@ -58,11 +58,6 @@ namespace UnityEngine
         public override string ToString() => $"({x}, {y}, {z})";
     }
 
-    public static class Mathf
-    {
-        public static float Pow(float f, float p) => MathF.Pow(f, p);
-    }
-
     public static class Random
     {
         static System.Random random = new System.Random();
