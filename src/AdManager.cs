@@ -38,9 +38,9 @@ public class AdManager : MonoBehaviour {
         SetData ();
         // AddComponent runs Admob.Awake at once, so the SDK is initialised before RequestAll
         // below.
-        var Ad = new GameObject ("Admob").AddComponent<Admob> ();
-        Ad.transform.SetParent (transform);
-        AdSource = Ad;
+        var admob = new GameObject ("Admob").AddComponent<Admob> ();
+        admob.transform.SetParent (transform);
+        AdSource = admob;
         RequestAll ();
         ShowBannerAd ();
     }

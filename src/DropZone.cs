@@ -12,7 +12,7 @@ public class DropZone : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPoin
 	public void OnPointerEnter(PointerEventData eventData) {
 		// These handlers do nothing when the zone already holds a Draggable, so a filled cell
 		// never becomes the target.
-		if (CanUse(eventData))
+		if (IsFilled(eventData))
 			return;
 		
 		if (eventData.pointerDrag == null)
@@ -26,7 +26,7 @@ public class DropZone : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPoin
 	}
 
 	public void OnPointerExit(PointerEventData eventData) {
-		if (CanUse(eventData))
+		if (IsFilled(eventData))
 			return;
 		
 		if (eventData.pointerDrag == null)
@@ -40,7 +40,7 @@ public class DropZone : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPoin
 	}
 
 	public void OnDrop(PointerEventData eventData) {
-		if (CanUse(eventData))
+		if (IsFilled(eventData))
 			return;
 		
 		var d = eventData.pointerDrag.GetComponent<Draggable>();
@@ -48,7 +48,7 @@ public class DropZone : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPoin
 			d.ParentToReturnTo = transform;
 	}
 
-	public bool CanUse(PointerEventData eventData) {
+	public bool IsFilled(PointerEventData eventData) {
 		// True when this zone holds any Draggable, including a box in the middle of a drag.
 		return GetComponentInChildren<Draggable>() && GetComponentsInChildren<Draggable>().Length != 0;
 	}

@@ -83,14 +83,14 @@ public class GameManager : MonoBehaviour
       }
       catch (System.Exception)
       {
-        var err = new List<Level>();
+        var defaultLevels = new List<Level>();
         
         for (var i = 1; i <= 100; i++)
         {
-          err.Add(new Level { L = i, S = 500 + (i * 10), N = i < 100 ? i + 1 : 1 });
+          defaultLevels.Add(new Level { L = i, S = 500 + (i * 10), N = i < 100 ? i + 1 : 1 });
         }
 
-        return err;
+        return defaultLevels;
       }
     }
   }
@@ -297,10 +297,10 @@ public class GameManager : MonoBehaviour
       levelScore = 1;
     }
 
-    var val = (levelScore / TargetLevel.S) * 100;
+    var percent = (levelScore / TargetLevel.S) * 100;
 
-    LevelSlider.value = (int)val;
-    LevelSliderText.text = $"{(int)val}";
+    LevelSlider.value = (int)percent;
+    LevelSliderText.text = $"{(int)percent}";
     GameScoreText.text = $"{TotalLevelScore}";
   }
 

@@ -62,7 +62,7 @@ public class RemoteLoadManager : MonoBehaviour
         {
           LoadData(webRequest.downloadHandler.text);
         }
-        catch (Exception ex)
+        catch (Exception)
         {
           DefaultLoadData();
         }
@@ -74,21 +74,21 @@ public class RemoteLoadManager : MonoBehaviour
     }
   }
 
-  private void LoadData(string val)
+  private void LoadData(string json)
   {
-    Game dFile = JsonUtility.FromJson<Game>(val);
+    Game config = JsonUtility.FromJson<Game>(json);
 
-    GameHelper.Set(GameHelper.PlayerPrefTags.InterstitialAdTime, dFile.InterstitialAdTime);
-    GameHelper.Set(GameHelper.PlayerPrefTags.NewBoxWaitTime, dFile.NewBoxWaitTime);
-    GameHelper.Set(GameHelper.PlayerPrefTags.BombBoxWaitTime, dFile.BombBoxWaitTime);
-    GameHelper.Set(GameHelper.PlayerPrefTags.BundleName, dFile.BundleName);
+    GameHelper.Set(GameHelper.PlayerPrefTags.InterstitialAdTime, config.InterstitialAdTime);
+    GameHelper.Set(GameHelper.PlayerPrefTags.NewBoxWaitTime, config.NewBoxWaitTime);
+    GameHelper.Set(GameHelper.PlayerPrefTags.BombBoxWaitTime, config.BombBoxWaitTime);
+    GameHelper.Set(GameHelper.PlayerPrefTags.BundleName, config.BundleName);
     // The whole parsed object is re-serialized under the levels key. Readers deserialize it back
     // into Game and take only Levels.
-    GameHelper.Set(GameHelper.PlayerPrefTags.Levels, JsonUtility.ToJson(dFile));    
-    GameHelper.Set(GameHelper.PlayerPrefTags.BoxMerge1, dFile.BoxMerge1);
-    GameHelper.Set(GameHelper.PlayerPrefTags.BoxMerge2, dFile.BoxMerge2);
-    GameHelper.Set(GameHelper.PlayerPrefTags.BoxMerge3, dFile.BoxMerge3);
-    GameHelper.Set(GameHelper.PlayerPrefTags.BoxMerge4, dFile.BoxMerge4);
+    GameHelper.Set(GameHelper.PlayerPrefTags.Levels, JsonUtility.ToJson(config));    
+    GameHelper.Set(GameHelper.PlayerPrefTags.BoxMerge1, config.BoxMerge1);
+    GameHelper.Set(GameHelper.PlayerPrefTags.BoxMerge2, config.BoxMerge2);
+    GameHelper.Set(GameHelper.PlayerPrefTags.BoxMerge3, config.BoxMerge3);
+    GameHelper.Set(GameHelper.PlayerPrefTags.BoxMerge4, config.BoxMerge4);
 
     isLoaded = true;
   }

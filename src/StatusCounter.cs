@@ -15,9 +15,9 @@ public class StatusCounter : MonoBehaviour
     }
     private void Update()
     {
-        // While the cooldown runs, flag is false, so ad readiness cannot re-enable the button
-        // early.
-        if(AdManager.Instance!=null && flag)
+        // While the cooldown runs, isCooledDown is false, so ad readiness cannot re-enable the
+        // button early.
+        if(AdManager.Instance!=null && isCooledDown)
         {
             switch (CurrenPlayerPrefTags)
             {
@@ -30,11 +30,11 @@ public class StatusCounter : MonoBehaviour
             }
         }
     }
-    bool flag = true;
+    bool isCooledDown = true;
     private void OnEnable()
     {
         // A cooldown stopped by deactivating the button starts again when it is shown.
-        if (!flag)
+        if (!isCooledDown)
         {
             StartCoroutine(Change());
         }
@@ -42,17 +42,17 @@ public class StatusCounter : MonoBehaviour
     public void ChangeStatus()
     {
         // Presses during the cooldown start no second coroutine.
-        if (flag)
+        if (isCooledDown)
         {
             StartCoroutine(Change());
         }
     }
     IEnumerator Change()
     {
-        flag = false;
+        isCooledDown = false;
         gameObject.GetComponent<Button>().interactable = false;
         yield return new WaitForSeconds(LeftTime);
-        flag = true;
+        isCooledDown = true;
         // The next Update can set this back to whether the ad is ready.
         gameObject.GetComponent<Button>().interactable = true;    
         
