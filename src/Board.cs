@@ -36,14 +36,11 @@ public class Board : MonoBehaviour {
 	}	
 	
 	public void SetBox(Box box, int targetRow = 0, int targetCol = 0) {
-		var tempRow = targetRow;
-		var tempCol = targetCol;
-
 		// Out-of-range coordinates are ignored without an error.
-		if (0 > tempRow || tempRow >= RowCount || 0 > tempCol || tempCol >= ColumnCount)
+		if (0 > targetRow || targetRow >= RowCount || 0 > targetCol || targetCol >= ColumnCount)
 			return;
 		
-		Boxes[tempRow, tempCol] = box;
+		Boxes[targetRow, targetCol] = box;
 	}
 
 	/// <summary>

@@ -45,7 +45,7 @@ public class Box : MonoBehaviour {
     }
 
     private Tween myTween;
-    IEnumerator CheckAround(float val =0) {
+    IEnumerator CheckAround(float delay =0) {
 
         // Busy while the checks run; it returns to Ready only when nothing merged and the game has
         // not ended.
@@ -56,7 +56,7 @@ public class Box : MonoBehaviour {
         if (myTween != null)
             yield return myTween.WaitForCompletion();
         else
-            yield return new WaitForSeconds(val);
+            yield return new WaitForSeconds(delay);
 
         // The type is read once, since Improve changes CurrentBoxType during this pass.
         var tempCurrentBoxType = CurrentBoxType;
@@ -136,8 +136,8 @@ public class Box : MonoBehaviour {
         otherBox.transform.position = otherDropZone.transform.position;
         var thisDropZone = transform.parent.gameObject;
         thisObject.transform.position = thisDropZone.transform.position;
-        otherBox.gameObject.AddComponent<MoveToTarget>();
-        otherBox.gameObject.GetComponent<MoveToTarget>().InitMoveTo(thisObject.gameObject, otherBox.gameObject,
+        otherBox.AddComponent<MoveToTarget>();
+        otherBox.GetComponent<MoveToTarget>().InitMoveTo(thisObject, otherBox,
             thisDropZone, otherDropZone);
     }
 
@@ -145,8 +145,7 @@ public class Box : MonoBehaviour {
     /// Improve (Upgrade) Box
     /// </summary>
     private void Improve(BoxType tempCurrentBoxType) {
-        var nextBoxType = GetNextBoxType(tempCurrentBoxType);
-        CurrentBoxType = nextBoxType;
+        CurrentBoxType = GetNextBoxType(tempCurrentBoxType);
         GameManager.Instance.CheckBestBoxes();
         ImproveEffect();
     }
@@ -208,8 +207,7 @@ public class Box : MonoBehaviour {
     public void SetImage() {
         // The sprite is loaded from Resources under the type's description string, so each type
         // needs a sprite with that name.
-        var boxType = CurrentBoxType.ToDescription();
-        GetComponent<Image>().sprite = Resources.Load<Sprite>(boxType);
+        GetComponent<Image>().sprite = Resources.Load<Sprite>(CurrentBoxType.ToDescription());
     }
 
     private void AddScore(int mergeCount) {

@@ -15,8 +15,7 @@ public class GetBestBox : MonoBehaviour
   {
     get
     {
-      var result = GameHelper.GetInt(PlayerPrefTags, (int)BoxType.SlashWhiteSpace);
-      return (BoxType)result;
+      return (BoxType)GameHelper.GetInt(PlayerPrefTags, (int)BoxType.SlashWhiteSpace);
     }
     set
     {

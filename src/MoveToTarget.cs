@@ -53,8 +53,8 @@ public class MoveToTarget : MonoBehaviour
       // Reached only when the distance is exactly zero.
       tempLerpValue = lerpValue;
 
-      Destroy(tempOtherBox.gameObject);
-      Destroy(tempThisBox.gameObject);
+      Destroy(tempOtherBox);
+      Destroy(tempThisBox);
       Destroy(this.gameObject);
 
       isReadyForMoving = false;
