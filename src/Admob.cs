@@ -21,10 +21,8 @@ public class Admob : MonoBehaviour, IAd
     /// The field is set to null after a load failure, a show failure or a granted reward, so each
     /// of these reads as not ready.
     /// </summary>
-    public bool _isReadyRwVideoBombBox => rewardedAdVideo1 != null && rewardedAdVideo1.IsLoaded ();
-    public bool isReadyRwVideoBombBox => _isReadyRwVideoBombBox;
-    public bool _isReadyRwVideoAnotherBox => rewardedAdVideo2 != null && rewardedAdVideo2.IsLoaded ();
-    public bool isReadyRwVideoAnotherBox => _isReadyRwVideoAnotherBox;
+    public bool isReadyRwVideoBombBox => rewardedAdVideo1 != null && rewardedAdVideo1.IsLoaded ();
+    public bool isReadyRwVideoAnotherBox => rewardedAdVideo2 != null && rewardedAdVideo2.IsLoaded ();
 
     #endregion
 
