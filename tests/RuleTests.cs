@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Assets.BoxHelper;
 
-/// <summary>The rules, branches and error paths that the jobs rest on.</summary>
+/// <summary>The rules, branches and error paths that play rests on.</summary>
 public class RuleTests : GameTest
 {
     static int SpawnWeight(BoxType type) => Game.BoxFactory.GetSpawnWeight(type);

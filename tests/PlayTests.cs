@@ -7,11 +7,11 @@ using UnityEngine.UI;
 using Xunit;
 using static Assets.BoxHelper;
 
-/// <summary>One test a job of shared/jobs.md, each started where a player starts it.</summary>
-public class JobTests : GameTest
+/// <summary>One test for each thing the player does, each started where a player starts it.</summary>
+public class PlayTests : GameTest
 {
     [Fact]
-    public void J1_LaunchCountsReportsAndLoadsTheServices()
+    public void LaunchCountsReportsAndLoadsTheServices()
     {
         Launch();
         WaitFor(() => FirebaseAnalytics.Events.Contains("login"));
@@ -27,7 +27,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J2_PlayShowsAnEmptyBoardAndLevelOne()
+    public void PlayShowsAnEmptyBoardAndLevelOne()
     {
         Play();
         Assert.All(Enumerable.Range(0, 16), i => Assert.Equal(".", Cell(i / 4, i % 4)));
@@ -39,7 +39,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J3_APlacedBoxStaysLockedAndTheNextOneComes()
+    public void APlacedBoxStaysLockedAndTheNextOneComes()
     {
         Play();
         var first = Pending;
@@ -52,7 +52,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J4_EqualNeighboursMergeAndScore()
+    public void EqualNeighboursMergeAndScore()
     {
         Play();
         Do("drop 0 0");
@@ -64,7 +64,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J5_TheFirstBoxesAreFixed()
+    public void TheFirstBoxesAreFixed()
     {
         Play();
         foreach (var (row, column) in new[] { (0, 0), (0, 2), (2, 0), (2, 2) }) Do($"drop {row} {column}");
@@ -72,7 +72,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J6_BestBoxesOnlyRiseAndAreSaved()
+    public void BestBoxesOnlyRiseAndAreSaved()
     {
         GameHelper.Set(GameHelper.PlayerPrefTags.GameBestBox, (int)BoxType.Box64);
         Play();
@@ -85,7 +85,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J7_PassingTheTargetCompletesTheLevelAndNextGoesOn()
+    public void PassingTheTargetCompletesTheLevelAndNextGoesOn()
     {
         GameHelper.Set(GameHelper.PlayerPrefTags.Levels, "{\"Levels\":[{\"L\":1,\"S\":10,\"N\":2},{\"L\":2,\"S\":50,\"N\":1}]}");
         GameHelper.Set(GameHelper.PlayerPrefTags.InterstitialAdTime, 1f);
@@ -102,7 +102,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J8_AFullBoardWithNoMergeEndsTheGame()
+    public void AFullBoardWithNoMergeEndsTheGame()
     {
         Launch();
         Do("login");
@@ -117,7 +117,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J9_ABombFromARewardClearsItsNeighboursAndCoolsDown()
+    public void ABombFromARewardClearsItsNeighboursAndCoolsDown()
     {
         Play();
         Place(0, 1, BoxType.Box2);
@@ -136,7 +136,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J10_ANewBoxFromARewardReplacesThePendingOne()
+    public void ANewBoxFromARewardReplacesThePendingOne()
     {
         Play();
         var old = Pending;
@@ -154,7 +154,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J11_InterstitialsWaitAndMissingRewardsAreRequestedAgain()
+    public void InterstitialsWaitAndMissingRewardsAreRequestedAgain()
     {
         GameHelper.Set(GameHelper.PlayerPrefTags.InterstitialAdTime, 20f);
         Play();
@@ -173,7 +173,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J12_FetchedSettingsAreStoredAndUsed()
+    public void FetchedSettingsAreStoredAndUsed()
     {
         Serve("{\"InterstitialAdTime\":5,\"BundleName\":\"org.example.merge\",\"BombBoxWaitTime\":3,\"NewBoxWaitTime\":4," +
               "\"Levels\":[{\"L\":1,\"S\":30,\"N\":2}],\"BoxMerge1\":25,\"BoxMerge2\":45,\"BoxMerge3\":65,\"BoxMerge4\":85}");
@@ -191,7 +191,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J13_SoundOffIsKeptAcrossLaunches()
+    public void SoundOffIsKeptAcrossLaunches()
     {
         Launch();
         Assert.Null(Do("sound"));
@@ -204,7 +204,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J14_PauseRestartAndHomeKeepTheServicesSingle()
+    public void PauseRestartAndHomeKeepTheServicesSingle()
     {
         Play();
         var ads = AdManager.Instance;
@@ -227,7 +227,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J15_RateOpensTheStorePage()
+    public void RateOpensTheStorePage()
     {
         Launch();
         Do("rate");
@@ -235,7 +235,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J16_LeaderboardSignInShowAndSignOut()
+    public void LeaderboardSignInShowAndSignOut()
     {
         Launch();
         Do("login");
@@ -249,7 +249,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J17_OpenedScreensAreReported()
+    public void OpenedScreensAreReported()
     {
         Play();
         Do("pause");
@@ -257,7 +257,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J18_ButtonsPlayTheirSoundUnlessMuted()
+    public void ButtonsPlayTheirSoundUnlessMuted()
     {
         Launch();
         Do("highscore");
