@@ -389,7 +389,7 @@ public class Admob : MonoBehaviour, IAd
     #endregion
     #endregion
 
-    #region MetodofRequestnShow
+    #region Request and Show
 
     void IAd.RequestBanner()
     {
