@@ -215,13 +215,6 @@ public class BoxFactory : MonoBehaviour {
     }
 
     /// <summary>
-    /// How many boxes the player has opened in total till now (for example  5 = 232 = 6)
-    /// </summary>
-    private int GetBoxesCountInAllBoxes(BoxType aBoxType) {
-        return BoxHistory.Count(t => t == aBoxType);
-    }
-
-    /// <summary>
     /// True when aBoxType is next to some empty cell and is not the highest type on the board.
     /// </summary>
     private bool GetLuckyBox(BoxType aBoxType) {
